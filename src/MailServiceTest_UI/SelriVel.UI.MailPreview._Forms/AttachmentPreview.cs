@@ -168,6 +168,7 @@ namespace SelriVel.UI.MailPreview.Forms
                     strDirectoryPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                     strDirectoryPath = strDirectoryPath.Trim();
                     strDirectoryPath = strDirectoryPath + "\\dsoframer.ocx";
+                    Registar_Dlls(strDirectoryPath);
                     webBrowser_AttachmentPreview.Visible = false;
                     axFramerControl1.Menubar = false;
                     axFramerControl1.MenuAccelerators = false;
@@ -745,6 +746,7 @@ namespace SelriVel.UI.MailPreview.Forms
             this.webBrowser_AttachmentPreview.Name = "webBrowser_AttachmentPreview";
             this.webBrowser_AttachmentPreview.Size = new System.Drawing.Size(794, 572);
             this.webBrowser_AttachmentPreview.TabIndex = 0;
+            this.webBrowser_AttachmentPreview.Navigating += new System.Windows.Forms.WebBrowserNavigatingEventHandler(this.webBrowser_AttachmentPreview_Navigating);
             // 
             // pnlBack
             // 
