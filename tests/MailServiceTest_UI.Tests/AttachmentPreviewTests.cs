@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using AxDSOFramer;
 using MailExaminer.UserControls;
 using Microsoft.Win32;
+using SelriVel.DSO;
 using SelriVel.LocalLibrary;
 using SelriVel.UI.MailPreview.Forms;
 using Xunit;
@@ -111,6 +112,32 @@ namespace MailServiceTest_UI.Tests
         }
 
         [Fact]
+        public void Pdf_ShowsItsPagesOneUnderTheOther()
+        {
+            string pdf = "%PDF-1.4\n1 0 obj<</Type/Catalog/Pages 2 0 R>>endobj\n2 0 obj<</Type/Pages/Kids[3 0 R 4 0 R]/Count 2>>endobj\n"
+                       + "3 0 obj<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 100]>>endobj\n4 0 obj<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 100]>>endobj\n"
+                       + "trailer<</Root 1 0 R>>\n%%EOF\n";
+            using (AttachmentPreview preview = Open("two.pdf", Text(pdf), MailControl.PreviewAttachmentInControl.ActivexControl))
+            {
+                PictureBox[] pages = Back(preview).Controls.OfType<SysPDFPreview>().Single().Controls.OfType<PictureBox>().ToArray();
+                Assert.Equal(2, pages.Length);
+                Assert.Equal(new Size(200, 100), pages[0].Image.Size);
+                Assert.True(pages[1].Top >= pages[0].Bottom);
+            }
+        }
+
+        [Fact]
+        public void PdfThatIsNoPdf_IsLoggedAndShowsNothing()
+        {
+            File.Delete(MessageClass.m_objLogFile.m_strLogFilePath);
+            using (AttachmentPreview preview = Open("broken.pdf", Text("no pdf"), MailControl.PreviewAttachmentInControl.ActivexControl))
+            {
+                Assert.Empty(Back(preview).Controls.OfType<SysPDFPreview>().Single().Controls);
+            }
+            Assert.Contains(File.ReadAllLines(MessageClass.m_objLogFile.m_strLogFilePath), line => line.Contains("SysPDFPreview\tFileByteArray"));
+        }
+
+        [Fact]
         public void Close_DeletesTheCopyAndClearsTheBytes()
         {
             AttachmentPreview preview = Open("closing.txt", Text("bye"), MailControl.PreviewAttachmentInControl.None);
@@ -122,6 +149,7 @@ namespace MailServiceTest_UI.Tests
         [Fact]
         public void CaughtError_IsWrittenToTheLog()
         {
+            File.Delete(MessageClass.m_objLogFile.m_strLogFilePath);
             string path = Path.Combine(MailControl.m_strPreViewFolderPath, "noextension");
             using (AttachmentPreview preview = new AttachmentPreview("notes.txt", path, MailControl.PreviewAttachmentInControl.ActivexControl, Text("notes")))
             {
