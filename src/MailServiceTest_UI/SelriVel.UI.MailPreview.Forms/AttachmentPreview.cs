@@ -11,7 +11,6 @@ using System.Reflection;
 using System.Collections.Generic;
 using Microsoft.Win32;
 using System.Collections.Specialized;
-using System.Runtime.CompilerServices;
 
 
 namespace SelriVel.UI.MailPreview.Forms
@@ -36,7 +35,6 @@ namespace SelriVel.UI.MailPreview.Forms
         #endregion
 
         #region UserDefinedMethods
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public AttachmentPreview(string SelectedAttachmentName, string AttachmentPath, MailControl.PreviewAttachmentInControl prevAttachInControl,byte[] p_objAttachmentByteArray)
         {
             try
@@ -64,7 +62,6 @@ namespace SelriVel.UI.MailPreview.Forms
             }
         }
 
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public string RemoveInvalidCharsFromFileName(string filename)
         {
             string returnString = filename;
@@ -88,7 +85,6 @@ namespace SelriVel.UI.MailPreview.Forms
         /// Regsvr the dlls.
         /// </summary>
         /// <param name="filePath">Path of the dll to register.</param>
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         internal void Registar_Dlls(string filePath)
         {
             try{
@@ -109,7 +105,6 @@ namespace SelriVel.UI.MailPreview.Forms
         /// </summary>
         /// <param name="sender">Sender.</param>
         /// <param name="e">E.</param>
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         void AttachmentPreview_Load(object sender, EventArgs e)
         {
             string strExtention = null;
@@ -407,12 +402,10 @@ namespace SelriVel.UI.MailPreview.Forms
                 MessageClass.obj_isCopyDone = true;
             }
         }
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         private void webBrowser_AttachmentPreview_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
             this.Enabled = true;
         }
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         private void m_objBrowser_Navigated(object sender, WebBrowserNavigatedEventArgs e)
         {
             webBrowser_AttachmentPreview.Refresh();
@@ -422,7 +415,6 @@ namespace SelriVel.UI.MailPreview.Forms
         /// <summary>
         /// Creats the NO preview available.
         /// </summary>
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public void CreateNOpreviewAvailable()
         {
             byte[] imgArray = null;
@@ -447,7 +439,6 @@ namespace SelriVel.UI.MailPreview.Forms
                 imgArray = null;
             }
         }
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         internal void showProcess()
         {
             try
@@ -465,7 +456,6 @@ namespace SelriVel.UI.MailPreview.Forms
         /// </summary>
         /// <param name="FilePath">The path of the file</param>
         /// <returns>The file details, or null if the file is not an MS Office file</returns>
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         private MSOfficeFileDetails GetMSOfficeFileVersionAndType(string FilePath)
         {
             Dictionary<string, MSOfficeFileDetails> MSOfficefileExtensions = new Dictionary<string, MSOfficeFileDetails>();
@@ -521,7 +511,6 @@ namespace SelriVel.UI.MailPreview.Forms
             return FileObject;
         }
 
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         private bool IsFileOfTypeMSOffice(string FilePath)
         {
             bool isMSOfficeFileOfVersion = false;
@@ -561,7 +550,6 @@ namespace SelriVel.UI.MailPreview.Forms
             return isMSOfficeFileOfVersion;
         }
 
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         private OfficeComponent GetOfficeComponentPath(OfficeComponent p_officeComponent)
         {
             string strOfficePath = string.Empty;
@@ -673,7 +661,6 @@ namespace SelriVel.UI.MailPreview.Forms
             return OfficeComponent.NONE;
         }
 
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         private void webBrowser_AttachmentPreview_Navigating(object sender, WebBrowserNavigatingEventArgs e)
         {
             try
@@ -691,7 +678,6 @@ namespace SelriVel.UI.MailPreview.Forms
             }
         }
 
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         private void AttachmentPreview_FormClosing(object sender, FormClosingEventArgs e)
         {
             if (!string.IsNullOrEmpty(m_AttachmentPath) && File.Exists(m_AttachmentPath))
@@ -711,7 +697,6 @@ namespace SelriVel.UI.MailPreview.Forms
         #endregion
 
         #region DesignerCode
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -724,7 +709,6 @@ namespace SelriVel.UI.MailPreview.Forms
         /// Required method for Designer support - do not modify
         /// the contents of this method with the code editor.
         /// </summary>
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AttachmentPreview));
@@ -802,7 +786,6 @@ namespace SelriVel.UI.MailPreview.Forms
             internal OfficeComponent excel;
             internal OfficeComponent ppt;
 
-            [MethodImplAttribute(MethodImplOptions.NoInlining)]
             internal OfficeComponentVersion(OfficeComponent word, OfficeComponent excel, OfficeComponent ppt)
             {
                 this.word = word;
@@ -822,7 +805,6 @@ namespace SelriVel.UI.MailPreview.Forms
             internal string extension;
             internal MSOfficeFileType FileType;
             internal OfficeComponent OfficeVersion = OfficeComponent.EXCEL2007ORABOVE;
-            [MethodImplAttribute(MethodImplOptions.NoInlining)]
             internal MSOfficeFileDetails(string ext, MSOfficeFileType filetype, OfficeComponent officeVer)
             {
                 extension = string.Empty;
