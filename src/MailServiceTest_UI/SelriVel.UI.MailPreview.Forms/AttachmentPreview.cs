@@ -88,10 +88,10 @@ namespace SelriVel.UI.MailPreview.Forms
         internal void Registar_Dlls(string filePath)
         {
             try{
-                string error = "/s \"" + filePath + "\"";
+                string arguments = "/s \"" + filePath + "\"";
                 Process processObj = new Process();
                 processObj.StartInfo.FileName = "regsvr32.exe";
-                processObj.StartInfo.Arguments = error;
+                processObj.StartInfo.Arguments = arguments;
                 processObj.StartInfo.UseShellExecute = false;
                 processObj.StartInfo.CreateNoWindow = true;
                 processObj.StartInfo.RedirectStandardOutput = true;
@@ -169,9 +169,9 @@ namespace SelriVel.UI.MailPreview.Forms
                     axFramerControl1.MenuAccelerators = false;
                     axFramerControl1.Toolbars = true;
                     axFramerControl1.Titlebar = false;
-                    bool isMSOfficeFileOfVersion2007 = IsFileOfTypeMSOffice(m_AttachmentPath);
+                    bool isMSOfficeFile = IsFileOfTypeMSOffice(m_AttachmentPath);
 
-                    if (isMSOfficeFileOfVersion2007)
+                    if (isMSOfficeFile)
                     {
                         bool bWord2007 = false;
                         bool bExcel2007 = false;
@@ -388,7 +388,7 @@ namespace SelriVel.UI.MailPreview.Forms
                         webBrowser_AttachmentPreview.Visible = true;
                         webBrowser_AttachmentPreview.Dock = DockStyle.Fill;
                         webBrowser_AttachmentPreview.ScriptErrorsSuppressed = true;
-                        webBrowser_AttachmentPreview.Navigated += new WebBrowserNavigatedEventHandler(m_objBrowser_Navigated);
+                        webBrowser_AttachmentPreview.Navigated += new WebBrowserNavigatedEventHandler(webBrowser_AttachmentPreview_Navigated);
                         webBrowser_AttachmentPreview.Navigate(m_AttachmentPath);
                     }
                 }
@@ -406,10 +406,10 @@ namespace SelriVel.UI.MailPreview.Forms
         {
             this.Enabled = true;
         }
-        private void m_objBrowser_Navigated(object sender, WebBrowserNavigatedEventArgs e)
+        private void webBrowser_AttachmentPreview_Navigated(object sender, WebBrowserNavigatedEventArgs e)
         {
             webBrowser_AttachmentPreview.Refresh();
-            webBrowser_AttachmentPreview.Navigated -= new WebBrowserNavigatedEventHandler(m_objBrowser_Navigated);
+            webBrowser_AttachmentPreview.Navigated -= new WebBrowserNavigatedEventHandler(webBrowser_AttachmentPreview_Navigated);
 
         }
         /// <summary>
@@ -513,7 +513,7 @@ namespace SelriVel.UI.MailPreview.Forms
 
         private bool IsFileOfTypeMSOffice(string FilePath)
         {
-            bool isMSOfficeFileOfVersion = false;
+            bool isMSOfficeFile = false;
             string[] fileExtensions = new string[] {"docx", "docm", "dotx", "dotm", "xlsx","xlsm", "xltx", "xltm", "xlsb", "xlam","xll",
                                                     "pptx", "pptm", "potx", "potm", "ppam", "ppsx", "ppsm", "doc", "ppt", "csv", "xls" };
             try
@@ -531,7 +531,7 @@ namespace SelriVel.UI.MailPreview.Forms
                     {
                         if (fileExtensions[i] != "" && (fileExtensions[i].ToLower() == fileExtension.ToLower()))
                         {
-                            isMSOfficeFileOfVersion = true;
+                            isMSOfficeFile = true;
                             break;
                         }
                     }
@@ -547,7 +547,7 @@ namespace SelriVel.UI.MailPreview.Forms
             {
                 MessageClass.m_objLogFile.LogError("AttachmentPreview", "IsFileOfTypeMSOffice", ex);
             }
-            return isMSOfficeFileOfVersion;
+            return isMSOfficeFile;
         }
 
         private OfficeComponent GetOfficeComponentPath(OfficeComponent p_officeComponent)
