@@ -807,7 +807,6 @@ namespace SelriVel.UI.MailPreview.Forms
             internal OfficeComponent OfficeVersion = OfficeComponent.EXCEL2007ORABOVE;
             internal MSOfficeFileDetails(string ext, MSOfficeFileType filetype, OfficeComponent officeVer)
             {
-                extension = string.Empty;
                 extension = ext;
                 FileType = filetype;
                 OfficeVersion = officeVer;
